@@ -87,7 +87,7 @@ namespace FASTER.Application.Common
             Exception iterator = ex;
             int level = 0;
             int st = 0;
-            string[] seperator = new string[] { "\r\n" };
+            string[] seperator = new string[] { Environment.NewLine };
 
             logger.SendWarning("Source: {0}", ex.Source);
             while (iterator != null)
@@ -98,9 +98,9 @@ namespace FASTER.Application.Common
                 iterator = iterator.InnerException;
             }
 
-            // StackTrace is null for an exception that was never thrown, so Split would throw
-            // here; only "\r\n" separates lines, and empty entries are kept.
-            foreach (string traceLine in ex.StackTrace.Split(seperator, StringSplitOptions.None))
+            // StackTrace is null for an exception that was never thrown, which sends no trace
+            // lines; lines are separated by Environment.NewLine, and empty entries are kept.
+            foreach (string traceLine in ex.StackTrace?.Split(seperator, StringSplitOptions.None) ?? new string[0])
             {
                 logger.SendWarning("Stack Trace[{0}]: {1}", st++, (string)traceLine);
             }
