@@ -125,7 +125,8 @@ namespace FASTER.Application.Common.Tests
             Assert.Contains("[LoadedProcesses] Default: Loaded Processes - check 5", lines);
             Assert.Contains("[MemoryStatus] Default: Memory Status - check 5", lines);
             Assert.Contains("    " + typeof(LoggerTests).Assembly.FullName, lines);
-            Assert.Contains(lines, l => l.EndsWith("(" + System.Diagnostics.Process.GetCurrentProcess().Id + ")"));
+            string thisProcess = "(" + System.Diagnostics.Process.GetCurrentProcess().Id + ")";
+            Assert.Contains(lines, l => l.EndsWith(thisProcess));
         }
 
         [Fact]
