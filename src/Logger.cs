@@ -102,7 +102,7 @@ namespace FASTER.Application.Common
             // lines; lines are separated by Environment.NewLine, and empty entries are kept.
             foreach (string traceLine in ex.StackTrace?.Split(seperator, StringSplitOptions.None) ?? new string[0])
             {
-                logger.SendWarning("Stack Trace[{0}]: {1}", st++, (string)traceLine);
+                logger.SendWarning("Stack Trace[{0}]: {1}", st++, traceLine);
             }
         }
 
