@@ -11,7 +11,7 @@ namespace FASTER.Application.Common
 {  
     public static class Logger
     {
-        private static readonly ReflectSoftware.Insight.ReflectInsight logger;
+        private static readonly ReflectInsight logger;
         private static readonly int loggerLevel;
 
         /// <summary>
